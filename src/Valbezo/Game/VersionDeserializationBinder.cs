@@ -45,8 +45,8 @@ namespace Valbezo.Game
 
     /// <summary>
     /// Arrays are checked by element type and generics by every argument. Then a type passes if it
-    /// is from this assembly, or if it is a core-library primitive, enum, string or
-    /// System.Collections.Generic type.
+    /// is from this assembly, or if it is a core-library primitive, enum, string, object
+    /// (the value type of the save's dictionaries) or System.Collections.Generic type.
     /// </summary>
     private static bool IsAllowedType(Type type)
     {
@@ -76,7 +76,7 @@ namespace Valbezo.Game
         return false;
       }
 
-      return type.IsPrimitive || type.IsEnum || type == typeof(string)
+      return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(object)
         || type.Namespace == "System.Collections.Generic";
     }
   }

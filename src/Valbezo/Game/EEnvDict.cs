@@ -1,0 +1,9 @@
+namespace Valbezo.Game
+{
+  [System.Serializable]
+  public enum EEnvDict
+  {
+    Player,
+    Shop
+  }
+}

@@ -1,0 +1,9 @@
+namespace Valbezo.Game
+{
+  public enum ESaveValbezoError
+  {
+    NoError,
+    UnknowError,
+    FileNotExist
+  }
+}
