@@ -547,9 +547,37 @@ public class Facebook
         });
     }
     
+    /// <summary>
+    /// Registers every friend's picture, then calls completionHandler once with true; false when
+    /// the friends request itself failed.
+    /// </summary>
     public void GetFriendsInfos(Action<bool> completionHandler)
     {
-               
+        GetFriends(delegate(string error, object result) {
+            if (error != null || !(result is Dictionary<string, object>))
+            {
+                Debug.LogWarning("[Facebook][GetFriendsInfos] GetFriends failed. Error : " + error);
+                completionHandler(false);
+                return;
+            }
+
+            List<object> friends = (List<object>)((Dictionary<string, object>)result)["data"];
+            int picturesPending = friends.Count;
+            if (picturesPending == 0)
+            {
+                completionHandler(true);
+            }
+
+            foreach (object friend in friends)
+            {
+                RegisterFriendPicture(((Dictionary<string, object>)friend)["id"].ToString(), delegate(bool done) {
+                    if (--picturesPending == 0)
+                    {
+                        completionHandler(true);
+                    }
+                });
+            }
+        });
     }
     
     /// <summary>
