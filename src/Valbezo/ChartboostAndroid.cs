@@ -61,7 +61,6 @@ namespace Valbezo
 
         public void ShowInterstitial( string sLocation, System.Action<bool> completionAction )
         {
-            ValbezoChartboostAndroidManager._callbackShowInterstitial = completionAction;
             if (_chartboostPlugin != null)
             {
                 // Refuses a second show while one is on screen and reports false at once.
@@ -76,7 +75,9 @@ namespace Valbezo
                 {
                     Debug.Log("[Chartboost] JNI call ShowInterstitial");
 
-                    // Set before the Java call so a request made during it is refused.
+                    // Set before the Java call so a request made during it is refused. Only the
+                    // accepted show's callback waits for the reply.
+                    ValbezoChartboostAndroidManager._callbackShowInterstitial = completionAction;
                     _isShowingInterstitial = true;
                     _chartboostPlugin.Call("showInterstitial", sLocation);
                 }
