@@ -1,6 +1,6 @@
 // Stand-in for MiniJSON (outside code, not served as a package), handing on to System.Text.Json: objects
 // come back as Dictionary<string, object>, arrays as List<object>, whole numbers as long, other numbers as
-// double, and text that is not JSON as null.
+// double, and text that is not JSON (or no text) as null.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -11,6 +11,8 @@ namespace MiniJSON
   {
     public static object Deserialize(string json)
     {
+      if (json == null)
+        return null;
       try
       {
         using (JsonDocument document = JsonDocument.Parse(json))
