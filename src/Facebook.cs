@@ -968,6 +968,11 @@ public class Facebook
     /// </summary>
     private void RequestNewReadPermissions(string[] requiredPermissions, Action<string, object> completionHandler)
     {
+        if (!_enabled)
+        {
+            Debug.LogWarning("[Facebook][RequestNewReadPermissions] Could not find Facebook Driver or Facebook has been disabled.");
+            return;
+        }
         int requestID = -1;
         if (completionHandler != null)
         {
@@ -978,6 +983,11 @@ public class Facebook
     
     private void RequestNewPublishPermissions(string[] requiredPermissions, Action<string, object> completionHandler)
     {
+        if (!_enabled)
+        {
+            Debug.LogWarning("[Facebook][RequestNewPublishPermissions] Could not find Facebook Driver or Facebook has been disabled.");
+            return;
+        }
         int requestID = -1;
         if (completionHandler != null)
         {

@@ -135,5 +135,10 @@ public class FacebookTests
 
     facebook.RequestLikes(ok => liked = ok, "1");
     Assert.Single(AndroidJavaObject.Calls.FindAll(c => c.Contains("requestNewReadPermissions")));
+    // Disabled, a call that lacks its permission warns and sends nothing.
+    Host.Start("com.valbezo.facebook=false");
+    Facebook.Instance.PostMessage("Hello", (error, result) => errors.Add(error));
+    Facebook.Instance.RequestLikes(ok => errors.Add("likes"), "1");
+    Assert.Single(errors);
   }
 }
