@@ -151,7 +151,7 @@ public static class Program
     facebook.GetScores("me", (error, result) => Print("Facebook scores", MiniJSON.Json.Serialize(result)));
     FacebookReply("me/scores", "{\"data\":[{\"score\":1500}]}");
     facebook.GetAppAccessToken("app-id", "app-secret", token => Print("Facebook app token", token));
-    FacebookReply("oauth/access_token", "\"access_token=app-token\"");
+    FacebookReply("oauth/access_token", "access_token=app-token");
     facebook.PostScore("me", 1500, ok => Print("Facebook score posted", ok));
     FacebookReply("me/scores", "true");
     facebook.RequestLikes(ok => Print("Facebook likes", ok + ", page1 liked " + facebook.IsLiked("page1") + ", page2 liked " + facebook.IsLiked("page2")), "page1", "page2");

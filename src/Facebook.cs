@@ -740,7 +740,8 @@ public class Facebook
 
     /// <summary>
     /// Called when the driver reports request id done. The raw result is read from the driver and
-    /// parsed with MiniJSON before the callback sees it. The callback is removed after it runs, so
+    /// parsed with MiniJSON before the callback sees it; text that is not JSON, such as
+    /// "access_token=abc", is passed on as it is. The callback is removed after it runs, so
     /// each id fires at most once. An id with no registered callback, including -1, is ignored
     /// after its result is read.
     /// </summary>
@@ -749,7 +750,7 @@ public class Facebook
         string result = _driver.GetRequestResult(id);
         if (_requestsCallback.ContainsKey(id))
         {
-            _requestsCallback[id].Invoke(null, Json.Deserialize(result));
+            _requestsCallback[id].Invoke(null, Json.Deserialize(result) ?? result);
             _requestsCallback.Remove(id);
         }
     }

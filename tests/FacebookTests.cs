@@ -67,7 +67,7 @@ public class FacebookTests
     Host.FacebookReply("42/scores", "{\"data\":[{\"score\":1500}]}");
     facebook.PostScore("42", 1500, ok => answers.Add(ok));
     facebook.GetAppAccessToken("app", "secret", token => answers.Add(token));
-    Host.FacebookReply("oauth/access_token", "\"access_token=app-token\"");
+    Host.FacebookReply("oauth/access_token", "access_token=app-token");
     facebook.PostScore("42", 1500, ok => answers.Add(ok));
     Assert.Contains(Plugin + "graphRequest(42/scores, POST, {\"score\":\"1500\",\"app_access_token\":\"app-token\",\"access_token\":\"app-token\"}, 2)", AndroidJavaObject.Calls);
     Host.FacebookReply("42/scores", "true");
