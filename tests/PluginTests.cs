@@ -108,6 +108,8 @@ public class PluginTests
     Assert.True(shown);
     Assert.Equal((15, "applifier"), (coins.Amount, coins.SDKName));
     Assert.Same(applifier, coins.Provider);
+    applifier.SpendCoins("shop", 15);
+    Assert.Contains("com.valbezo.applifier.ApplifierPlugin.spendCoins(shop/15)", AndroidJavaObject.Calls);
   }
 
   [Fact]

@@ -123,7 +123,7 @@ namespace Valbezo
             if (_javaInstance != null)
             {
                 Debug.Log("[Applifier] JNI call SpendCoins");
-                _javaInstance.Call("spendCoins", String.Empty);
+                _javaInstance.Call("spendCoins", context + "/" + amount);
             }
         }
 
