@@ -135,5 +135,11 @@ public class SettingsTests
     int level;
     UserSettings.Instance.GetStoredValue(EEnvDict.Player, "playerLevelIndex", out level);
     Assert.Equal(3, level);
+
+    // Cloud data with no readable local save keeps what is in memory.
+    File.Delete("/data/data/com.valbezo.game/SaveData.mdo");
+    Host.Send("GameCircleManager", "onNewGameData");
+    UserSettings.Instance.GetStoredValue(EEnvDict.Player, "playerLevelIndex", out level);
+    Assert.Equal(3, level);
   }
 }

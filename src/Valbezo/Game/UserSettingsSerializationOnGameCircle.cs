@@ -33,13 +33,13 @@ namespace Valbezo.Game
             if (result == EUserGameCenterResult.Success)
             {
               // When new cloud data arrives, the local save is reloaded and replaces UserSettings'
-              // data.
+              // data, if it loads.
               GameCircleManager.onNewGameDataEvent += delegate
               {
                 Debug.Log("[onNewGameDataEvent] Reloading game save file");
                 Valbezo.Game.SaveData data = null;
-                UserSettingsSerialization.Load<Valbezo.Game.SaveData>(ref data);
-                Valbezo.Game.UserSettings.Instance.SaveDataObject = data;
+                if (UserSettingsSerialization.Load<Valbezo.Game.SaveData>(ref data) == ESaveValbezoError.NoError)
+                  Valbezo.Game.UserSettings.Instance.SaveDataObject = data;
               };
 
               // With a local file, normal sync runs. Without one, conflicts resolve to the cloud
