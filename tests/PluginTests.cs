@@ -196,7 +196,7 @@ public class PluginTests
     answers.Add("banner " + new AmaAdsAndroid().GetBannerAdsHeightInPixels());
     answers.Add("facebook " + Facebook.Instance.IsSessionValid() + " '" + Facebook.Instance.GetAccessToken() + "'");
     Assert.Equal(new[] { "not initialized", "applifier False", "chartboost cache False", "chartboost show False",
-      "appcircle False", "available False True", "banner 0", "facebook False ''" }, answers);
+      "appcircle False", "available False False", "banner 0", "facebook False ''" }, answers);
     Assert.False(Chartboost.Instance.IsInterstitialCached("menu"));
   }
 

@@ -89,7 +89,7 @@ namespace Valbezo
                 return _javaInstance.Call<bool>("isOfferAvailable");
             }
 
-            return true;
+            return false;
         }
 
     }

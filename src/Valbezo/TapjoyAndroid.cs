@@ -77,8 +77,8 @@ namespace Valbezo
         return _javaInstance.Call<Boolean>("isOfferAvailable");
       }
 
-      // With no Java instance, offers still report as available.
-      return true;
+      // Reports no offer when the plugin is missing.
+      return false;
     }
 
     public void CacheOffer(System.Action<bool> completionAction)
