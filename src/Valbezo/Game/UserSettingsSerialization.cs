@@ -100,9 +100,9 @@ namespace Valbezo.Game
       }
       _lastSaveTime = Time.time;
 
+      Stream stream = null;
       try
       {
-        Stream stream = null;
         if (bUsePlayerPref)
         {
           stream = new System.IO.MemoryStream();
@@ -148,6 +148,7 @@ namespace Valbezo.Game
       }
       catch(Exception e)
       {
+        if (stream != null) stream.Close();
         Debug.LogError("[Save] An exception has occurred while saving data: " + e.Message);
         return ESaveValbezoError.UnknowError;
       }
@@ -166,9 +167,9 @@ namespace Valbezo.Game
       _lastloadTime = Time.time;
 
       T data = default(T);
+      Stream stream = null;
       try
       {
-        Stream stream = null;
         if (bUsePlayerPref)
         {
           List<byte[]> listSaveDataArray = new List<byte[]>();
@@ -241,6 +242,7 @@ namespace Valbezo.Game
       }
       catch (Exception e)
       {
+        if (stream != null) stream.Close();
         Debug.LogError("[Save] An exception occurred while loading data: " + e.Message);
         ok = false;
       }
