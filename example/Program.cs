@@ -20,19 +20,6 @@ public static class Program
     return v != null ? "(" + v.x + ", " + v.y + ", " + v.z + ")" : "" + value;
   }
 
-  static void Reply(string gameObject, string method, object value = null)
-  {
-    GameObject.Find(gameObject).SendMessage(method, value ?? "");
-  }
-
-  /// <summary>The Facebook plugin answers the last request whose call holds requestPart.</summary>
-  static void FacebookReply(string requestPart, string result, string message = "customRequestReceived")
-  {
-    string call = AndroidJavaObject.Calls.FindLast(c => c.Contains(requestPart) && !c.Contains("getRequestResult"));
-    AndroidJavaObject.Answers[FacebookPlugin + ".getRequestResult"] = result;
-    Reply("FacebookManager", message, call.Substring(call.LastIndexOf(' ') + 1).TrimEnd(')'));
-  }
-
   static void PrintCoins(string job, OfferData offer)
   {
     Print(job, offer.Amount + " coins from '" + offer.SDKName + "', error '" + offer.Error + "'");
@@ -69,9 +56,9 @@ public static class Program
     // 3. BrandBoost
     BrandBoostAndroid brandBoost = new BrandBoostAndroid();
     brandBoost.ShowAndCheckOffer(item => Print("BrandBoost offer ended", item));
-    Reply("ValbezoBrandBoostAndroidManager", "OnOfferEnded", "gems");
+    Host.Send("ValbezoBrandBoostAndroidManager", "OnOfferEnded", "gems");
     ValbezoBrandBoostAndroidManager.moneyName = "money";
-    Reply("ValbezoBrandBoostAndroidManager", "ReceiveReward", "25");
+    Host.Send("ValbezoBrandBoostAndroidManager", "ReceiveReward", "25");
     int money;
     UserSettings.Instance.GetStoredValue(EEnvDict.Shop, "money", out money);
     Print("BrandBoost shop money", money);
@@ -81,88 +68,88 @@ public static class Program
 
     // 5. Chartboost
     Chartboost.Instance.CacheInterstitial("menu", ok => Print("Chartboost cached", ok));
-    Reply("ValbezoChartboostAndroidManager", "OnCacheInterstitial", "success");
+    Host.Send("ValbezoChartboostAndroidManager", "OnCacheInterstitial", "success");
     AndroidJavaObject.Answers["com.valbezo.chartboost.ChartboostPlugin.isInterstitialCached"] = true;
     Print("Chartboost is cached", Chartboost.Instance.IsInterstitialCached("menu"));
     Chartboost.Instance.ShowInterstitial("menu", ok => Print("Chartboost shown", ok));
     Chartboost.Instance.ShowInterstitial("menu", ok => Print("Chartboost second show while on screen", ok));
-    Reply("ValbezoChartboostAndroidManager", "OnShowInterstitial", "success");
+    Host.Send("ValbezoChartboostAndroidManager", "OnShowInterstitial", "success");
     Chartboost.Instance.OnBackPressed();
 
     // 6. AmaAds
     AmaAdsAndroid amaAds = new AmaAdsAndroid();
     amaAds.CacheInterstitial("level", ok => Print("AmaAds cached", ok));
-    Reply("ValbezoAmaAdsAndroidManager", "OnCacheInterstitial", "success");
+    Host.Send("ValbezoAmaAdsAndroidManager", "OnCacheInterstitial", "success");
     amaAds.ShowInterstitial("level", ok => Print("AmaAds shown", ok));
-    Reply("ValbezoAmaAdsAndroidManager", "OnShowInterstitial", "failed");
+    Host.Send("ValbezoAmaAdsAndroidManager", "OnShowInterstitial", "failed");
     amaAds.ShowBanner("bottom");
     AndroidJavaObject.Answers["com.valbezo.ads.AdsPlugin.getBannerAdsHeightInPixels"] = 50;
     Print("AmaAds banner height", amaAds.GetBannerAdsHeightInPixels());
     amaAds.HideBanner();
     amaAds.ShowOfferwall(ok => Print("AmaAds back from offer wall", ok));
-    Reply("ValbezoAmaAdsAndroidManager", "OnApplicationComeBack");
+    Host.Send("ValbezoAmaAdsAndroidManager", "OnApplicationComeBack");
     amaAds.CheckOfferwallCoins(offer => PrintCoins("AmaAds coins", offer));
-    Reply("ValbezoAmaAdsAndroidManager", "OnOfferwallCoinsReceived", "amaads/40");
+    Host.Send("ValbezoAmaAdsAndroidManager", "OnOfferwallCoinsReceived", "amaads/40");
     amaAds.SpendCoins("shop", 40);
 
     // 7. Offer providers
     ApplifierAndroid applifier = new ApplifierAndroid();
     applifier.ShowOffer(ok => Print("Applifier offer shown", ok));
-    Reply("ValbezoApplifierAndroidManager", "OnShowOffer", "success");
+    Host.Send("ValbezoApplifierAndroidManager", "OnShowOffer", "success");
     applifier.CheckOfferwallCoins(offer => PrintCoins("Applifier coins", offer));
-    Reply("ValbezoApplifierAndroidManager", "OnOfferwallCoinsReceived", "applifier/10/5");
+    Host.Send("ValbezoApplifierAndroidManager", "OnOfferwallCoinsReceived", "applifier/10/5");
     applifier.SpendCoins("shop", 15);
 
     BurstlyAndroid burstly = new BurstlyAndroid();
     burstly.ShowOfferwall(ok => Print("Burstly back from offer wall", ok));
-    Reply("ValbezoBurstlyAndroidManager", "OnApplicationComeBack");
+    Host.Send("ValbezoBurstlyAndroidManager", "OnApplicationComeBack");
     burstly.CheckOfferwallCoins(offer => PrintCoins("Burstly coins", offer));
-    Reply("ValbezoBurstlyAndroidManager", "OnOfferwallCoinsReceived", "burstly/120");
+    Host.Send("ValbezoBurstlyAndroidManager", "OnOfferwallCoinsReceived", "burstly/120");
     burstly.CheckOfferwallCoins(offer => PrintCoins("Burstly coins error", offer));
-    Reply("ValbezoBurstlyAndroidManager", "OnOfferwallCoinsError", "network down");
+    Host.Send("ValbezoBurstlyAndroidManager", "OnOfferwallCoinsError", "network down");
     burstly.SpendCoins("shop", 120);
 
     TapjoyAndroid tapjoy = new TapjoyAndroid();
     tapjoy.ShowOfferwall(ok => Print("Tapjoy back from offer wall", ok));
-    Reply("ValbezoTapjoyAndroidManager", "OnApplicationPause", false);
+    Host.Send("ValbezoTapjoyAndroidManager", "OnApplicationPause", false);
     tapjoy.CheckOfferwallCoins(offer => PrintCoins("Tapjoy coins", offer));
-    Reply("ValbezoTapjoyAndroidManager", "OnOfferwallCoinsReceived", "tapjoy/25");
+    Host.Send("ValbezoTapjoyAndroidManager", "OnOfferwallCoinsReceived", "tapjoy/25");
     tapjoy.CheckOfferwallCoins(offer => PrintCoins("Tapjoy coins error", offer));
-    Reply("ValbezoTapjoyAndroidManager", "OnOfferwallCoinsError", "no currency");
+    Host.Send("ValbezoTapjoyAndroidManager", "OnOfferwallCoinsError", "no currency");
     tapjoy.SpendCoins("shop", 25);
 
     FlurryAppCircleAndroid appCircle = new FlurryAppCircleAndroid();
     appCircle.CacheOffer(ok => Print("Flurry AppCircle offer cached", ok));
-    Reply("ValbezoFlurryAppCircleAndroidManager", "OnCacheOffer", "success");
+    Host.Send("ValbezoFlurryAppCircleAndroidManager", "OnCacheOffer", "success");
     appCircle.ShowOffer(ok => Print("Flurry AppCircle offer shown", ok));
-    Reply("ValbezoFlurryAppCircleAndroidManager", "OnShowOffer", "success");
+    Host.Send("ValbezoFlurryAppCircleAndroidManager", "OnShowOffer", "success");
 
     // 8. Facebook
     Facebook facebook = Facebook.Instance;
     facebook.Login();
     AndroidJavaObject.Answers[FacebookPlugin + ".getAccessToken"] = "user-token";
-    Reply("FacebookManager", "preLoginSucceeded");
+    Host.Send("FacebookManager", "preLoginSucceeded");
     Print("Facebook token", facebook.GetAccessToken());
     facebook.GetPermissions(() => Print("Facebook permissions", string.Join(", ", facebook.Permissions)));
-    FacebookReply("me/permissions", "{\"data\":[{\"installed\":1,\"user_likes\":1,\"email\":0}]}");
+    Host.FacebookReply("me/permissions", "{\"data\":[{\"installed\":1,\"user_likes\":1,\"email\":0}]}");
     facebook.PostMessage("Hello from Valbezo", (error, result) => Print("Facebook post", MiniJSON.Json.Serialize(result)));
-    FacebookReply("requestNewPublishPermissions", "{}");
-    FacebookReply("me/feed", "{\"id\":\"post_1\"}");
+    Host.FacebookReply("requestNewPublishPermissions", "{}");
+    Host.FacebookReply("me/feed", "{\"id\":\"post_1\"}");
     facebook.GetScores("me", (error, result) => Print("Facebook scores", MiniJSON.Json.Serialize(result)));
-    FacebookReply("me/scores", "{\"data\":[{\"score\":1500}]}");
+    Host.FacebookReply("me/scores", "{\"data\":[{\"score\":1500}]}");
     facebook.GetAppAccessToken("app-id", "app-secret", token => Print("Facebook app token", token));
-    FacebookReply("oauth/access_token", "access_token=app-token");
+    Host.FacebookReply("oauth/access_token", "access_token=app-token");
     facebook.PostScore("me", 1500, ok => Print("Facebook score posted", ok));
-    FacebookReply("me/scores", "true");
+    Host.FacebookReply("me/scores", "true");
     facebook.RequestLikes(ok => Print("Facebook likes", ok + ", page1 liked " + facebook.IsLiked("page1") + ", page2 liked " + facebook.IsLiked("page2")), "page1", "page2");
-    FacebookReply("fql", "{\"data\":[{\"page_id\":\"page1\"}]}");
+    Host.FacebookReply("fql", "{\"data\":[{\"page_id\":\"page1\"}]}");
     facebook.GetFriendsInfos(ok => Print("Facebook friends' pictures", ok + " " + MiniJSON.Json.Serialize(facebook.FriendsPictures)));
-    FacebookReply("me/friends", "{\"data\":[{\"id\":\"f1\"},{\"id\":\"f2\"}]}");
-    FacebookReply("f1/picture", "{\"data\":{\"url\":\"https://pictures.example/f1.jpg\"}}");
-    FacebookReply("f2/picture", "{\"data\":{\"url\":\"https://pictures.example/f2.jpg\"}}");
+    Host.FacebookReply("me/friends", "{\"data\":[{\"id\":\"f1\"},{\"id\":\"f2\"}]}");
+    Host.FacebookReply("f1/picture", "{\"data\":{\"url\":\"https://pictures.example/f1.jpg\"}}");
+    Host.FacebookReply("f2/picture", "{\"data\":{\"url\":\"https://pictures.example/f2.jpg\"}}");
     facebook.ShowPostMessageDialogWithOptions("https://valbezo.example", "Valbezo", "https://valbezo.example/icon.png", "Play now");
     facebook.UserInfos("nobody", (error, result) => Print("Facebook failed request", error));
-    FacebookReply("nobody", "user not found", "customRequestFailed");
+    Host.FacebookReply("nobody", "user not found", "customRequestFailed");
 
     // 9. Rating
     Print("Rating enabled", RateThisApp.Instance.IsEnable());

@@ -9,7 +9,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-static class Host
+static partial class Host
 {
   public static void Start(params string[] buildConfig)
   {
@@ -27,19 +27,5 @@ static class Host
       foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
         if (!field.IsInitOnly && !type.Name.Contains('<') && (field.Name == "_instance" || typeof(Delegate).IsAssignableFrom(field.FieldType)))
           field.SetValue(null, null);
-  }
-
-  /// <summary>A Java plugin's reply, as UnitySendMessage delivers it.</summary>
-  public static void Send(string gameObject, string method, object value = null)
-  {
-    GameObject.Find(gameObject).SendMessage(method, value ?? "");
-  }
-
-  /// <summary>The Facebook plugin answers the last request whose call holds requestPart.</summary>
-  public static void FacebookReply(string requestPart, string result, string message = "customRequestReceived")
-  {
-    string call = AndroidJavaObject.Calls.FindLast(c => c.Contains(requestPart) && !c.Contains("getRequestResult"));
-    AndroidJavaObject.Answers["com.valbezo.facebook.FacebookPlugin.getRequestResult"] = result;
-    Send("FacebookManager", message, call.Substring(call.LastIndexOf(' ') + 1).TrimEnd(')'));
   }
 }
