@@ -144,25 +144,25 @@ namespace Valbezo.Game
       changeDone = true;
       // Stored as Vector3Serializable so the value passes the deserialization binder. Listeners
       // receive that wrapper, not a Vector3.
-      Vector3Serializable vectormploo = new Vector3Serializable();
-      vectormploo.x = val.x;
-      vectormploo.y = val.y;
-      vectormploo.z = val.z;
+      Vector3Serializable vector = new Vector3Serializable();
+      vector.x = val.x;
+      vector.y = val.y;
+      vector.z = val.z;
       Dictionary<string, object> dict;
       GetEnvironnementDict(env, out dict);
 
       if (dict.ContainsKey(key))
       {
-        dict[key] = vectormploo;
+        dict[key] = vector;
       }
       else
       {
-        dict.Add(key, vectormploo);
+        dict.Add(key, vector);
       }
 
       if (UserSettings.EventValueHasChanged != null)
       {
-        UserSettings.EventValueHasChanged(key, vectormploo);
+        UserSettings.EventValueHasChanged(key, vector);
       }
 
     }
