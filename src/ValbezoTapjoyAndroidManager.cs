@@ -21,10 +21,10 @@ public class ValbezoTapjoyAndroidManager : MonoBehaviour
 
     int iAmount = 0;
 
-    string[] hashRes = sSDKAndAmount.Split('/');
-    string sSDK = hashRes[0];
+    string[] oSplit = sSDKAndAmount.Split('/');
+    string sSDK = oSplit[0];
 
-    int.TryParse(hashRes[1], out iAmount);
+    int.TryParse(oSplit[1], out iAmount);
 
     if (_currentOfferwallCoinsReceived != null)
     {
