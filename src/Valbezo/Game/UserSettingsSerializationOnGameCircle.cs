@@ -87,10 +87,10 @@ namespace Valbezo.Game
 
       if (_isGameCircleCorrectlyInitialized)
       {
-        int idPlayerSelected;
+        int playerLevelIndex;
         // A missing key leaves 0, so the snapshot is named "Level 0".
-        UserSettings.Instance.GetStoredValue(EEnvDict.Player, "playerLevelIndex", out idPlayerSelected);
-        string name = "Level " + idPlayerSelected;
+        UserSettings.Instance.GetStoredValue(EEnvDict.Player, "playerLevelIndex", out playerLevelIndex);
+        string name = "Level " + playerLevelIndex;
         // "SaveData.mdo" matches the file name used by the local save path.
         GameCircle.whisperSyncSynchronizeProgress(name, "SaveData.mdo", GameCircleConflictStrategy.PLAYER_SELECT);
         return ESaveValbezoError.NoError;
