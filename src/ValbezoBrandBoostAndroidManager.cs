@@ -39,17 +39,17 @@ public class ValbezoBrandBoostAndroidManager : MonoBehaviour
     {
         Debug.Log("reward received  = " + amount);
 
-        int _receivedReward = 0;
-        UserSettings.Instance.GetStoredValue(EEnvDict.Shop, moneyName, out _receivedReward);
-        Debug.Log("money loaded  = " + _receivedReward);
-        _receivedReward += System.Convert.ToInt32(amount);
+        int money = 0;
+        UserSettings.Instance.GetStoredValue(EEnvDict.Shop, moneyName, out money);
+        Debug.Log("money loaded  = " + money);
+        money += System.Convert.ToInt32(amount);
 
         BrandBoostAndroid.rewardSuccessful = true;
 
-        Debug.Log("money received  = " + _receivedReward);
+        Debug.Log("money received  = " + money);
         Debug.Log("moneyName  = " + moneyName);
 
-        UserSettings.Instance.SetStoredValue(EEnvDict.Shop, moneyName, _receivedReward);
+        UserSettings.Instance.SetStoredValue(EEnvDict.Shop, moneyName, money);
         UserSettings.Instance.Synchronize();
     }
 
