@@ -70,8 +70,7 @@ namespace Valbezo.Game
     {
       get
       {
-        string fileName = currentFilePath;
-        return File.Exists(fileName);
+        return File.Exists(currentFilePath);
       }
     }
     #endregion
@@ -129,8 +128,7 @@ namespace Valbezo.Game
             // MainSave1 and MainSave2 (450, 450 and 100 bytes).
             while (reader.BaseStream.Position < reader.BaseStream.Length)
             {
-              byte[] saveDataArray = new byte[nbBytes];
-              saveDataArray = reader.ReadBytes(nbBytes);
+              byte[] saveDataArray = reader.ReadBytes(nbBytes);
 
               String saveDataString = System.Convert.ToBase64String(saveDataArray);
               PlayerPrefs.SetString(GetSavePlayerPrefName(indexArray), saveDataString);
