@@ -27,9 +27,7 @@ public class ValbezoBurstlyAndroidManager : MonoBehaviour
         //total of points in the Offer Wall until a new call is implemented 
         //for obtaining the real total points used as a logical result of 
         //every offer.
-        int iPoints = 0;
-        int.TryParse(oSplit[1], out iPoints);
-        iAmount = iPoints;
+        int.TryParse(oSplit[1], out iAmount);
 
 
 
