@@ -398,12 +398,11 @@ public class Facebook
     public void UserInfos(string userId, Action<string, object> onComplete)
     {
         FacebookPermissions fbPermissions = GetFacebookPermissionsForAMethod("UserInfos");
-        string graphPath = userId;
 
         ManagePermissions(fbPermissions.requiredReadPermissions, fbPermissions.requiredPublishPermissions,
                   delegate
                   {
-            		  GraphRequest(graphPath, "GET", null, onComplete);
+            		  GraphRequest(userId, "GET", null, onComplete);
                   },
                   delegate(string error)
                   {
@@ -484,8 +483,7 @@ public class Facebook
                       GraphRequest(graphPath, "POST", parameters, delegate(string error, object obj) {
                           if (error == null && obj is bool)
                           {
-                              bool result = (bool)obj;
-                              completionHandler(result);
+                              completionHandler((bool)obj);
                           }
                           else
                           {
